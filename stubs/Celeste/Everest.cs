@@ -77,7 +77,6 @@ namespace Celeste.Mod {
 }
 
 namespace Celeste.Mod.Entities {
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class CustomEntityAttribute : Attribute {
         public string[] IDs;
 
