@@ -81,5 +81,5 @@ public class Trigger : Entity {
 }
 
 public class Player : Entity {
-    public enum IntroTypes { Transition, Respawn, Teleport, None }
+    public enum IntroTypes { Transition, Respawn, Teleport }
 }
