@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using Celeste;
 using Celeste.Mod;
 using Celeste.Mod.TurnbackHelper;
@@ -94,6 +96,29 @@ public class RoomStateTriggerTests : IDisposable {
         Assert.Equal(new Vector2(3, 4), box.Position);
         Assert.Equal("a-00", level.Session.LevelData.Name);
         Assert.Equal("a-00", TurnbackHelperModule.currRoom.Name);
+    }
+
+    [Fact]
+    public void LoadGivesEachEntityOfOneTypeItsOwnPosition() {
+        level.Add(new Box { Position = new Vector2(5, 6) });
+        Walk(Trigger(true));
+        level.Entities.RemoveAll(e => e is Box);
+        var reloaded = new[] { new Box(), new Box() };
+        level.Add(reloaded[0]);
+        level.Add(reloaded[1]);
+        Walk(Trigger());
+        level.AfterUpdate();
+        Assert.Equal(new[] { new Vector2(3, 4), new Vector2(5, 6) }, reloaded.Select(b => b.Position));
+    }
+
+    [Fact]
+    public void LoadWithoutVivHelperRestoresPlayerInPlace() {
+        typeof(TurnbackHelperRoomState).GetField("teleportFunctions", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        Walk(Trigger(true));
+        player.Position = new Vector2(50, 50);
+        Walk(Trigger());
+        level.AfterUpdate();
+        Assert.Equal(new Vector2(1, 2), player.Position);
     }
 
     [Fact]

@@ -48,8 +48,9 @@ private static EverestModuleMetadata vivHelper = new EverestModuleMetadata { Nam
     public void recallState() {
         for (int i = 0; i<entityList.Count; i++) {
             // Matched by type name, so only an entity whose class is named Player moves the
-            // player, through VivHelper's non-public PerfectTeleport.
-            if (entityList[i].GetType().Name == "Player") {
+            // player, through VivHelper's non-public PerfectTeleport; without VivHelper the player
+            // only gets its saved position below.
+            if (entityList[i].GetType().Name == "Player" && teleportFunctions != null) {
                 MethodInfo pt = teleportFunctions.GetMethod("PerfectTeleport", BindingFlags.Static | BindingFlags.NonPublic);
                 // positionList[i] pairs with entityList[i]; both were built from the same list in
                 // one pass.
@@ -64,11 +65,12 @@ private static EverestModuleMetadata vivHelper = new EverestModuleMetadata { Nam
         var currListInfo = currEntities.Select(t => t.GetType()).ToList();
         
         for (int i = 0; i<entityListInfo.Count; i++){
-            // Matches by type only: each saved entry picks the first current entity of that type,
-            // so with two of one type both saved positions go to the same entity and the last
-            // wins.
-            var index = currListInfo.IndexOf(entityListInfo[i]);
+            // Each saved entry picks the saved entity itself if still in the scene, else the first
+            // current entity of that type not yet given a position.
+            var index = currEntities.IndexOf(entityList[i]);
+            if (index == -1) index = currListInfo.IndexOf(entityListInfo[i]);
             if (index != -1){
+                currListInfo[index] = null;
                 currEntities[index].Position = positionList[i];
                 Logger.Log(LogLevel.Info, "ugh", "Set " + currEntities[index].GetType().Name + "'s position to " + positionList[i].ToString());
             }

@@ -22,9 +22,8 @@ public class RoomStateTrigger : Trigger {
         saveState = data.Bool("saveState", false);
         resetState = data.Bool("resetState", false);
         preserveStates = data.Bool("preserveStates", false);
-        // Split on commas with no trimming, so "A, B" yields " B", which never matches a type
-        // name.
-        classNames = data.Attr("classNames", "").Split(",").ToList();
+        // Split on commas, trimming spaces, so "A, B" yields "A" and "B".
+        classNames = data.Attr("classNames", "").Split(",", StringSplitOptions.TrimEntries).ToList();
         flag = data.Attr("flag", "");
         Logger.Log(LogLevel.Info, "RoomStateTrigger", flag);
         Logger.Log("TurnBackHelper", saveState.ToString());
