@@ -39,8 +39,8 @@ public class TurnbackHelperModuleSession : EverestModuleSession {
         if (save) {
             // Copies the list, so later pushes or pops do not alter the kept copy; the states
             // themselves are shared.
-            preservedStack = stateStack.ToArray().ToList();
+            preservedStack = stateStack.ToList();
         } else
-            stateStack = preservedStack.ToArray().ToList();
+            stateStack = preservedStack.ToList();
     }
 }
