@@ -51,10 +51,10 @@ private static EverestModuleMetadata vivHelper = new EverestModuleMetadata { Nam
             // player, through VivHelper's non-public PerfectTeleport; without VivHelper the player
             // only gets its saved position below.
             if (entityList[i].GetType().Name == "Player" && teleportFunctions != null) {
-                MethodInfo pt = teleportFunctions.GetMethod("PerfectTeleport", BindingFlags.Static | BindingFlags.NonPublic);
+                MethodInfo perfectTeleport = teleportFunctions.GetMethod("PerfectTeleport", BindingFlags.Static | BindingFlags.NonPublic);
                 // positionList[i] pairs with entityList[i]; both were built from the same list in
                 // one pass.
-                pt.Invoke(null, new object[] { entityList[i], RoomStateTrigger.currScene, roomName, positionList[i], true,true,null,null,null,null });
+                perfectTeleport.Invoke(null, new object[] { entityList[i], RoomStateTrigger.currScene, roomName, positionList[i], true,true,null,null,null,null });
 
             }
         }
