@@ -112,6 +112,20 @@ public class RoomStateTriggerTests : IDisposable {
     }
 
     [Fact]
+    public void LoadKeepsSavedEntityStillInLevelOutOfTypeMatches() {
+        var kept = new Box { Position = new Vector2(5, 6) };
+        level.Add(kept);
+        Walk(Trigger(true));
+        level.Entities.Remove(box);
+        var reloaded = new Box();
+        level.Add(reloaded);
+        kept.Position = reloaded.Position = new Vector2(9, 9);
+        Walk(Trigger());
+        level.AfterUpdate();
+        Assert.Equal(new[] { new Vector2(5, 6), new Vector2(3, 4) }, new[] { kept.Position, reloaded.Position });
+    }
+
+    [Fact]
     public void LoadWithoutVivHelperRestoresPlayerInPlace() {
         typeof(TurnbackHelperRoomState).GetField("teleportFunctions", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Walk(Trigger(true));

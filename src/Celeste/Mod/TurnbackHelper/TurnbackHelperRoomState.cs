@@ -62,7 +62,9 @@ private static EverestModuleMetadata vivHelper = new EverestModuleMetadata { Nam
         // Copied before the loop, since Add below changes the scene's entity list.
         var currEntities = RoomStateTrigger.currScene.Entities.ToList();
         var entityListInfo = entityList.Select(t => t.GetType()).ToList();
-        var currListInfo = currEntities.Select(t => t.GetType()).ToList();
+        // Saved entities still in the scene get their own position, so they are left out of type
+        // matches.
+        var currListInfo = currEntities.Select(t => entityList.Contains(t) ? null : t.GetType()).ToList();
         
         for (int i = 0; i<entityListInfo.Count; i++){
             // Each saved entry picks the saved entity itself if still in the scene, else the first
